@@ -1,0 +1,69 @@
+using System;
+using Syromex.AppFramework.Tasks;
+
+public partial class BoolResultTask : CompositeAsyncTask,IAsyncTask
+{
+    private object customData;
+
+    /// <summary>
+    /// The result value doubles as the content, so Result returns the boxed bool.
+    /// </summary>
+    public BoolResultTask(bool result, object customData)
+    {
+        this.customData = result;
+        this.UpdateCompletedStatus(result);
+        this.asyncState = customData;
+    }
+
+    public BoolResultTask(bool result,object content, object customData)
+    {
+        this.customData = content;
+        this.UpdateCompletedStatus(result);
+        this.asyncState = customData;
+    }
+
+    public BoolResultTask(bool result, string taskName, AsyncTaskCompletedEventHandler handler, object customData)
+    {
+        this.customData = result;
+        this.UpdateCompletedStatus(result);
+        this.asyncState = customData;
+        this.completedHandler += handler;
+    }
+
+    public BoolResultTask(bool result, AsyncCallback callback, object customData)
+    {
+        this.customData = result;
+        this.UpdateCompletedStatus(result);
+        this.asyncState = customData;
+        this.callbackFunc = callback;
+    }
+
+    /// <summary>
+    /// The task is already complete when it is built, so starting a wait raises completion at once.
+    /// </summary>
+    protected override void OnWaitStarted(EventArgs e)
+    {
+        base.OnWaitStarted(e);
+        OnCompleted();
+    }
+
+    /// <summary>
+    /// A handler added after completion would otherwise never fire, so completion is raised again
+    /// whenever one is added.
+    /// </summary>
+    protected override void OnCompletedHandlerAdded(AsyncTaskCompletedEventHandler handler)
+    {
+        base.OnCompletedHandlerAdded(handler);
+        OnCompleted();
+    }
+
+    public override object Result
+    {
+        get
+        {
+            // Completion is raised again on every read of Result.
+            OnCompleted();
+            return this.customData;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// These slots follow the six IEntryCursor slots in the vtable.
+/// </summary>
+[Guid("79EAC9E4-BAF9-11CE-8C82-00AA004BA90B")]
+[ComImport]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+public interface IEntryReader : IEntryCursor
+{
+    /// <summary>
+    /// PreserveSig: a failure comes back as an HRESULT instead of an exception, and bytesRead holds
+    /// the count actually read.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    int ReadChunk(IntPtr buffer, uint size, out uint bytesRead);
+
+    void ReadBlock(long offset, int origin, out ulong position);
+
+    void Advance(int count);
+
+    void Rewind();
+}

@@ -1,0 +1,25 @@
+/// <summary>
+/// Starts at 1; ReadText takes one of these as a value.
+/// </summary>
+public enum ProcessStep
+{
+    Step1 = 1,
+    Step2,
+    Step3,
+    Step4,
+    Step5,
+    Step6,
+    Step7,
+    Step8,
+    Step9,
+    Step10,
+    Step11,
+    Step12,
+    Step13,
+    Step14,
+    Step15,
+    Step16,
+    Step17,
+    Step18,
+    Step19
+}

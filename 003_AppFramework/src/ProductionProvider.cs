@@ -1,0 +1,23 @@
+using System.Runtime.CompilerServices;
+using Syromex.AppFramework.Model;
+using Syromex.AppFramework.Model.Request;
+using Syromex.AppFramework.Model.Response;
+using Syromex.AppFramework.Services;
+
+public class ProductionProvider : IProductionEventArgs
+{
+    private IProduction production;
+
+    public IProduction Production
+    {
+        get
+        {
+            return this.production;
+        }
+    }
+
+    public ProductionProvider(IProduction production)
+    {
+        this.production = production;
+    }
+}

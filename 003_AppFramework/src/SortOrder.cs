@@ -1,0 +1,8 @@
+/// <summary>
+/// Starts at 1, so a default of 0 matches no member.
+/// </summary>
+internal enum SortOrder
+{
+    Ascending = 1,
+    Descending
+}
