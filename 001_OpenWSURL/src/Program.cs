@@ -3,11 +3,11 @@ using System.Runtime.InteropServices;
 namespace OpenWSURL {
 	class Program {
 		/// <summary>
-		/// LPTStr with CharSet.Unicode marshals the URL as a wide string, matching the W entry
-		/// point.
+		/// LPWStr marshals the URL as a wide (UTF-16) string, matching the W entry point; Mono
+		/// marshals LPTStr as UTF-8 outside Windows.
 		/// </summary>
 		[DllImport("WSUtilities.dll", CharSet = CharSet.Unicode, EntryPoint = "WSOpenURLW")]
-		static extern void WSOpenURLW([MarshalAs(UnmanagedType.LPTStr)] string strURL, int nOpenMode);
+		static extern void WSOpenURLW([MarshalAs(UnmanagedType.LPWStr)] string strURL, int nOpenMode);
 
 		static void Main(string[] args) {
 			// With no argument there is nothing to open, so exit silently.

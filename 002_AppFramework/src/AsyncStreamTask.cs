@@ -1,10 +1,11 @@
+using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using Syromex.AppFramework.Tasks;
 
 /// <summary>
-/// Base for copying from a COM IStream into a .NET Stream; the copy loop itself lives in the base
-/// OnExecute, which this class does not override.
+/// Base for copying from a COM IStream into a .NET Stream in bufferSize chunks.
 /// </summary>
 public class ComStreamTask : CompositeAsyncTask
 {
@@ -28,8 +29,7 @@ public class ComStreamTask : CompositeAsyncTask
     }
 
     /// <summary>
-    /// Returns readCount, which nothing in this class ever updates, so it stays 0 unless a subclass
-    /// changes it.
+    /// The bytes read from the source so far.
     /// </summary>
     public long RangeStart
     {
@@ -41,6 +41,38 @@ public class ComStreamTask : CompositeAsyncTask
         get { return writeCount; }
     }
 
+    /// <summary>
+    /// IStream.Read reports its count through a pointer; the length for progress comes from Stat
+    /// when the source gives one.
+    /// </summary>
+    protected override bool OnExecute(object customData)
+    {
+        base.OnExecute(customData);
+        long length = -1;
+        try
+        {
+            System.Runtime.InteropServices.ComTypes.STATSTG stat;
+            source.Stat(out stat, 1);
+            length = stat.cbSize;
+        }
+        catch (Exception)
+        {
+        }
+        IntPtr countPointer = Marshal.AllocCoTaskMem(sizeof(long));
+        try
+        {
+            return StreamPairTask.CopyChunks(this, delegate(byte[] buffer)
+            {
+                Marshal.WriteInt64(countPointer, 0);
+                source.Read(buffer, buffer.Length, countPointer);
+                return Marshal.ReadInt32(countPointer);
+            }, destination, bufferSize, length, ref readCount, ref writeCount);
+        }
+        finally
+        {
+            Marshal.FreeCoTaskMem(countPointer);
+        }
+    }
 }
 
 public class ComStreamFileTask : ComStreamTask
@@ -104,6 +136,34 @@ public class StreamPairTask : CompositeAsyncTask
     public long RangeEnd
     {
         get { return writeCount; }
+    }
+
+    protected override bool OnExecute(object customData)
+    {
+        base.OnExecute(customData);
+        long length = source.CanSeek ? source.Length - source.Position : -1;
+        return CopyChunks(this, delegate(byte[] buffer) { return source.Read(buffer, 0, buffer.Length); }, destination, bufferSize, length, ref readCount, ref writeCount);
+    }
+
+    /// <summary>
+    /// Copies until the source ends, counting the bytes read and written and reporting progress
+    /// when the length is known. A cancelled task stops at the next chunk and returns false.
+    /// </summary>
+    internal static bool CopyChunks(CompositeAsyncTask task, Func<byte[], int> read, Stream destination, int bufferSize, long length, ref long readCount, ref long writeCount)
+    {
+        byte[] buffer = new byte[bufferSize];
+        while (!((IAsyncTask)task).IsCancelled)
+        {
+            int count = read(buffer);
+            if (count <= 0)
+                return true;
+            readCount += count;
+            destination.Write(buffer, 0, count);
+            writeCount += count;
+            if (length > 0)
+                task.SetProgress((int)(readCount * 100 / length));
+        }
+        return false;
     }
 }
 

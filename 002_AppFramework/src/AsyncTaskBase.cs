@@ -160,7 +160,7 @@ public partial class AsyncTaskBase : AsyncResultBase, IAsyncTask
 	[OneWay]
 	protected virtual void OnCanceling(System.EventArgs e)
 	{
-		EventRaiser.FireEvent(ref canceling, this, e);
+		EventRaiser.RaiseSafelyByRef(ref canceling, this, e);
 	}
 
 	/// <summary>
@@ -170,7 +170,7 @@ public partial class AsyncTaskBase : AsyncResultBase, IAsyncTask
 	[OneWay]
 	protected virtual void OnStateChanged(System.EventArgs e)
 	{
-        EventRaiser.FireEvent(ref stateChanged, this, e);
+        EventRaiser.RaiseSafelyByRef(ref stateChanged, this, e);
 	}
 
     /// <summary>
@@ -300,7 +300,7 @@ public partial class AsyncTaskBase : AsyncResultBase, IAsyncTask
     [OneWay]
     protected virtual void OnWaitStarted(System.EventArgs e)
     {
-        EventRaiser.FireEvent(ref waitStarted, this, e);
+        EventRaiser.RaiseSafelyByRef(ref waitStarted, this, e);
     }
 
     protected virtual void OnCompletedHandlerAdded(AsyncTaskCompletedEventHandler handler)
@@ -425,7 +425,7 @@ public partial class AsyncTaskBase : AsyncResultBase, IAsyncTask
     }
 
     /// <summary>
-    /// A failure never overwrites Cancelled or another non-success status. Only Success or None
+    /// A failure never overwrites Cancelled or another non-success status. Only Success or Unknown
     /// become Failed.
     /// </summary>
     protected void UpdateCompletedStatus(bool success)
@@ -434,7 +434,7 @@ public partial class AsyncTaskBase : AsyncResultBase, IAsyncTask
         {
             taskCompletedStatus = TaskCompletedStatus.Success;
         }
-        else if (taskCompletedStatus == TaskCompletedStatus.Success || taskCompletedStatus == TaskCompletedStatus.None)
+        else if (taskCompletedStatus == TaskCompletedStatus.Success || taskCompletedStatus == TaskCompletedStatus.Unknown)
             taskCompletedStatus = TaskCompletedStatus.Failed;
     }
 

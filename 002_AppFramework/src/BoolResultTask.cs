@@ -27,7 +27,7 @@ public partial class BoolResultTask : CompositeAsyncTask,IAsyncTask
         this.customData = result;
         this.UpdateCompletedStatus(result);
         this.asyncState = customData;
-        this.completedHandler += handler;
+        this.asyncTaskCompletedEventHandler += handler;
     }
 
     public BoolResultTask(bool result, AsyncCallback callback, object customData)
@@ -35,7 +35,7 @@ public partial class BoolResultTask : CompositeAsyncTask,IAsyncTask
         this.customData = result;
         this.UpdateCompletedStatus(result);
         this.asyncState = customData;
-        this.callbackFunc = callback;
+        this.asyncTaskCompleteCallback = callback;
     }
 
     /// <summary>

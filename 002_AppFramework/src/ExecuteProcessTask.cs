@@ -59,7 +59,7 @@ public partial class ExecuteProcessTask : CompositeAsyncTask {
 			// This throws for a failing HRESULT, so the two lines after it only run if no
 			// exception is thrown.
 			Marshal.ThrowExceptionForHR(hresult);
-			this.int_1 = hresult;
+			this.errorCode = hresult;
 			result = false;
 		}
 		return result;

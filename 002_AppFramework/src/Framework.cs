@@ -160,22 +160,22 @@ public static class HttpHelper
         try
         {
             string keyPath = "Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings";
-            IntPtr hive = RegistryHelper.GetHiveHandle(HiveKind.CurrentUser);
+            IntPtr hive = RegistryHelper.OpenCurrentUserHandle(HiveKind.CurrentUser);
             int proxyEnable = 0;
             string proxyServer = string.Empty;
-            using (RegistryKey baseKey = RegistryHelper.OpenBaseKey(hive, false, true))
+            using (RegistryKey baseKey = RegistryHelper.CreateRegistryKeyFromHandle(hive, false, true))
             {
                 using (RegistryKey settingsKey = baseKey.OpenSubKey(keyPath, false))
                 {
                     if (settingsKey != null)
                     {
-                        RegistryValueReader reader = new RegistryValueReader(settingsKey);
-                        proxyEnable = Convert.ToInt32(reader.GetValue("ProxyEnable", 0));
-                        proxyServer = Convert.ToString(reader.GetString("ProxyServer", string.Empty));
+                        IRegistryKey reader = new RegistryValueReader(settingsKey);
+                        proxyEnable = Convert.ToInt32(reader.imethod_2("ProxyEnable", 0));
+                        proxyServer = Convert.ToString(reader.imethod_3("ProxyServer", string.Empty));
                     }
                 }
             }
-            if (proxyEnable == 1 && !ProxyServerChecker.IsExcluded(proxyServer))
+            if (proxyEnable == 1 && !ProxyServerChecker.IsBlank(proxyServer))
             {
                 WebProxy proxy = null;
                 // A ProxyServer value holding several ';'-separated entries is treated as
@@ -708,7 +708,7 @@ public class FileContentJsonProperty : FlaggedJsonProperty
         // The in-memory stream takes priority over FilePath when both are set.
         if (this.ContentStream != null)
         {
-            CompositeAsyncTask copyTask = ComStreamAdapter2.CreateCopyTask(this.ContentStream, output);
+            CompositeAsyncTask copyTask = new ComStreamTask(this.ContentStream, output, 0x14000);
             return task.ChainTo(copyTask);
         }
         if (!String.IsNullOrEmpty(this.FilePath) && File.Exists(this.FilePath))
@@ -735,7 +735,7 @@ public static class JsonFileSerializer
     private const string KeySeed = "PLACEHOLDER_JSON_KEY_SEED";
     private const string EncryptedMarker = "SAE\u0001";
     private const string Base64Marker = "B64\u0001";
-    private static readonly string Key = TextKeyProvider.DeriveKey(KeySeed, Encoding.UTF8);
+    private static readonly string Key = TextKeyProvider.HashString(KeySeed, Encoding.UTF8);
 
     // Methods
     public static JContainer DeserializeJson(string json)
@@ -836,7 +836,7 @@ public static class XmlFileSerializer
     private const string KeySeed = "PLACEHOLDER_XML_KEY_SEED";
     private const string EncryptedMarker = "SAE\u0001";
     private const string Base64Marker = "B64\u0001";
-    private static readonly string Key = TextKeyProvider.DeriveKey(KeySeed, Encoding.UTF8);
+    private static readonly string Key = TextKeyProvider.HashString(KeySeed, Encoding.UTF8);
 
     // Methods
     public static XmlDocument ParseXml(string xml)

@@ -198,7 +198,7 @@ public partial class ProcessTask : CompositeAsyncTask
 
     private void OnSubmitCallback(string line)
     {
-        GenericEventHandler handler = dataReceived;
+        GenericEventHandler handler = (GenericEventHandler)Delegate.Combine(dataReceived, processOutput);
         GenericEventArgs e = new GenericEventArgs(null, false, this.AsyncState, line);
         if (handler != null)
             handler(this, e);

@@ -32,7 +32,7 @@ internal class EventRecord
     {
         this.name = name;
         // The value is in 100 ns UTC ticks, counted from the fixed offset subtracted here.
-        this.timestamp = (Clock.GetNow().ToUniversalTime().Ticks - 0x89f7ff5f7b58000L);
+        this.timestamp = (DateClock.CurrentTime().ToUniversalTime().Ticks - 0x89f7ff5f7b58000L);
         // 0x989680 is 10,000,000 ticks per second, so this gives whole seconds. For example,
         // 25,000,000 ticks gives 2.
         this.unixTime = this.timestamp / 0x989680L;

@@ -1,8 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Syromex.AppFramework.Model;
-using Syromex.AppFramework.Model.Request;
-using Syromex.AppFramework.Model.Response;
 using Syromex.AppFramework.Services;
 
 [StructLayout(LayoutKind.Sequential)]

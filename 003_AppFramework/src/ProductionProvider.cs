@@ -1,7 +1,4 @@
 using System.Runtime.CompilerServices;
-using Syromex.AppFramework.Model;
-using Syromex.AppFramework.Model.Request;
-using Syromex.AppFramework.Model.Response;
 using Syromex.AppFramework.Services;
 
 public class ProductionProvider : IProductionEventArgs

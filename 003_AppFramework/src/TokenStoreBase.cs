@@ -72,8 +72,8 @@ internal class TokenStoreBase {
     }
 
     protected virtual void ReadFromXml(XmlElement element) {
-        this.accessToken.ReadFromXml(XmlHelper.FindChildElement(element, "AccessToken"));
-        this.refreshToken.ReadFromXml(XmlHelper.FindChildElement(element, "RefreshToken"));
+        this.accessToken.ReadFromXml(XmlHelper.FindChild(element, "AccessToken") as XmlElement);
+        this.refreshToken.ReadFromXml(XmlHelper.FindChild(element, "RefreshToken") as XmlElement);
 
         this.memberId = XmlHelper.GetChildText(element, "MemberId");
         this.userName = XmlHelper.GetChildText(element, "UserName");
@@ -83,8 +83,8 @@ internal class TokenStoreBase {
     }
 
     protected virtual void WriteToXml(XmlElement element) {
-        this.accessToken.WriteToXml(XmlHelper.CreateChildElement(element, "AccessToken"));
-        this.refreshToken.WriteToXml(XmlHelper.CreateChildElement(element, "RefreshToken"));
+        this.accessToken.WriteToXml(XmlHelper.FindOrCreateChild(element, "AccessToken"));
+        this.refreshToken.WriteToXml(XmlHelper.FindOrCreateChild(element, "RefreshToken"));
 
         XmlHelper.SetChildText(element, "MemberId", this.memberId);
         XmlHelper.SetChildText(element, "UserName", this.userName);

@@ -48,9 +48,9 @@ internal class WebForm : Form
 
                         var jvalue = jsonObject.Value<long>("timestamp");
                         var serverTime = UnixTime.ToDateTime(jvalue);
-                        if (!Clock.IsOffsetSet())
+                        if (!DateClock.IsClockRunning())
                         {
-                            Clock.SetOffset(serverTime.ToLocalTime());
+                            DateClock.SetBaseTime(serverTime.ToLocalTime());
                         }
 
                         var flag = VerifySignature(content,
@@ -137,7 +137,7 @@ internal class WebForm : Form
         var s = payload.ToString(Newtonsoft.Json.Formatting.None).Replace("/", "\\/");
         stringBuilder.Append(Convert.ToBase64String(Encoding.UTF8.GetBytes(s)));
         stringBuilder.Append(":)was(:");
-        var text = Md5Hash.ComputeMd5(Convert.ToBase64String(Encoding.UTF8.GetBytes(stringBuilder.ToString())),
+        var text = TextKeyProvider.HashString(Convert.ToBase64String(Encoding.UTF8.GetBytes(stringBuilder.ToString())),
             Encoding.UTF8).ToUpper();
         return string.Equals(signature, text);
     }

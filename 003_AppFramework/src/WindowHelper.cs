@@ -24,7 +24,7 @@ public static class WindowHelper
 
 		public T Result;
 
-		public bool Run(BackgroundJob job, object state)
+		public bool Run(CompositeAsyncTask job, object state)
 		{
 			try
 			{
@@ -54,7 +54,7 @@ public static class WindowHelper
 
 		public T Result;
 
-		public bool Run(BackgroundJob job, object state)
+		public bool Run(CompositeAsyncTask job, object state)
 		{
 			try
 			{
@@ -139,20 +139,20 @@ public static class WindowHelper
 		try
 		{
 			AllowForegroundSwitch();
-			DispatchCallback callback = new DispatchCallback(runner.Run);
-			BackgroundJob job = new BackgroundJob(callback, null);
+			TaskWorkDelegate callback = new TaskWorkDelegate(runner.Run);
+			CompositeAsyncTask job = new CompositeAsyncTask(callback, null);
 			job.Start();
 			while (true)
 			{
 				// Waits up to 100 ms at a time and pumps messages between waits, so disabled
 				// windows still repaint.
-				if (!job.WaitForCompletion(100))
+				if (!job.WaitDone(100))
 				{
 					Application.DoEvents();
 				}
 				// Exit or update stops the wait before the job finishes; the result then stays
 				// default(T) or whatever the job has stored so far.
-				if (WAF.IsExited || WAF.IsUpdating || job.IsFinished())
+				if (WAF.IsExited || WAF.IsUpdating || job.IsCompleted)
 				{
 					break;
 				}
@@ -181,8 +181,8 @@ public static class WindowHelper
 			runner.State = state;
 			AllowForegroundSwitch();
 			runner.Result = default(T);
-			DispatchCallback callback = new DispatchCallback(runner.Run);
-			BackgroundJob job = new BackgroundJob(callback, null);
+			TaskWorkDelegate callback = new TaskWorkDelegate(runner.Run);
+			CompositeAsyncTask job = new CompositeAsyncTask(callback, null);
 			job.Start();
 			return runner.Result;
 		}

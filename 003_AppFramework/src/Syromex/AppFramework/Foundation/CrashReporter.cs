@@ -316,7 +316,7 @@ public class CrashReporter
 			// The dump file is named after the subject from the service, under
 			// CommonApplicationData.
 			string dumpPath = GetDumpPath(subject);
-			DumpWriter.WriteDump(dumpPath);
+			DumpWriter.WriteDumpFile(dumpPath);
 			exceptionServices.IsMatch(subject, dumpPath);
 			foreach (string item in additionalFiles)
 			{

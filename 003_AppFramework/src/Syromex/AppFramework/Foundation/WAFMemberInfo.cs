@@ -4,7 +4,7 @@ using Syromex.AppFramework.Tasks;
 namespace Syromex.AppFramework.Foundation {
     public class WAFMemberInfo {
         private IMemberSession profile;
-        private ErrorReporter errorReporter;
+        private CrashReporter errorReporter;
         public string UserName;
         public string Email;
         public string NickName;
@@ -18,7 +18,7 @@ namespace Syromex.AppFramework.Foundation {
         /// Reads every profile field once, so later changes in the session are not seen here. The
         /// getters below the try are not guarded, so an exception from them reaches the caller.
         /// </summary>
-        internal WAFMemberInfo(IMemberSession profile, ErrorReporter errorReporter) {
+        internal WAFMemberInfo(IMemberSession profile, CrashReporter errorReporter) {
             this.errorReporter = errorReporter;
             this.profile = profile;
 
@@ -51,7 +51,7 @@ namespace Syromex.AppFramework.Foundation {
             }
             catch (Exception exp) {
                 if (errorReporter != null) {
-                    errorReporter.ReportException(exp);
+                    errorReporter.createReport(exp);
                 }
                 Logger.Error("GetAvatarFile Error: ", exp);
             }

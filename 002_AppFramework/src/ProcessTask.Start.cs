@@ -1,0 +1,66 @@
+using System;
+using System.Diagnostics;
+using System.Text;
+using Syromex.AppFramework.Tasks;
+
+public partial class ProcessTask
+{
+    protected StringBuilder submittedErrorData;
+    protected StringBuilder submittedData;
+    private GenericEventHandler processOutput;
+    private GenericEventHandler dataReceived;
+    protected ExecuteWait executeWaitOption;
+    protected Process process;
+    protected bool processCompleted;
+    protected string processName;
+    protected int exitCode;
+    private bool timedOut;
+
+    /// <summary>
+    /// Starts the process. Output and error lines are collected when the start info allows
+    /// redirection (no shell execute). The exit is hooked so that the exit code is kept and the
+    /// task completes; WaitUntilIdle and WaitUntilTerminated then wait here.
+    /// </summary>
+    protected virtual void OnBeforeStart(ProcessStartInfo startInfo)
+    {
+        Process newProcess = new Process();
+        newProcess.StartInfo = startInfo;
+        bool redirect = !startInfo.UseShellExecute;
+        if (redirect)
+        {
+            startInfo.RedirectStandardOutput = true;
+            startInfo.RedirectStandardError = true;
+            newProcess.OutputDataReceived += process_OutputDataReceived;
+            newProcess.ErrorDataReceived += process_ErrorDataReceived;
+        }
+        newProcess.EnableRaisingEvents = true;
+        // Runs before process_Exited: the output is read to its end and the code kept before the
+        // task completes.
+        newProcess.Exited += delegate
+        {
+            newProcess.WaitForExit();
+            exitCode = newProcess.ExitCode;
+        };
+        newProcess.Exited += process_Exited;
+        processName = startInfo.FileName;
+        process = newProcess;
+        newProcess.Start();
+        if (redirect)
+        {
+            newProcess.BeginOutputReadLine();
+            newProcess.BeginErrorReadLine();
+        }
+        OnAfterStart();
+        switch (executeWaitOption)
+        {
+            case ExecuteWait.WaitUntilIdle:
+                SetTimedOut(!WaitForInputIdle(-1));
+                break;
+            case ExecuteWait.WaitUntilTerminated:
+                newProcess.WaitForExit();
+                exitCode = newProcess.ExitCode;
+                processCompleted = true;
+                break;
+        }
+    }
+}
