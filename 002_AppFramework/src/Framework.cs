@@ -68,8 +68,7 @@ public static class HttpHelper
             {
                 return false;
             }
-            // Same unit: the new range is appended after the existing value, with no separator
-            // added by this method.
+            // Same unit: the new range is added after the existing value.
             range = string.Empty;
         }
         else
@@ -81,7 +80,10 @@ public static class HttpHelper
         {
             range = range + "-" + to;
         }
-        ((NameValueCollection) request.Headers)["Range"] = range;
+        // Range is a restricted header, so it is added through the collection's internal
+        // SetAddVerified, as HttpWebRequest.AddRange does; added to a same-unit header, the value
+        // follows the existing one after a comma.
+        typeof(WebHeaderCollection).GetMethod("SetAddVerified", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(request.Headers, new object[] { "Range", range });
         return true;
     }
 
