@@ -240,7 +240,7 @@ public static class ImageHelper
     /// </summary>
     public static string GetFormatExtension(ImageFormat format)
     {
-        bool flag = format == ImageFormat.Png;
+        bool flag = format.Equals(ImageFormat.Png);
         string result;
         if (flag)
         {
@@ -249,42 +249,42 @@ public static class ImageHelper
         else
         {
             // Exif is JPEG data, so it shares the jpg extension.
-            bool flag2 = format == ImageFormat.Jpeg || format == ImageFormat.Exif;
+            bool flag2 = format.Equals(ImageFormat.Jpeg) || format.Equals(ImageFormat.Exif);
             if (flag2)
             {
                 result = "jpg";
             }
             else
             {
-                bool flag3 = format == ImageFormat.Gif;
+                bool flag3 = format.Equals(ImageFormat.Gif);
                 if (flag3)
                 {
                     result = "gif";
                 }
                 else
                 {
-                    bool flag4 = format == ImageFormat.Bmp || format == ImageFormat.MemoryBmp;
+                    bool flag4 = format.Equals(ImageFormat.Bmp) || format.Equals(ImageFormat.MemoryBmp);
                     if (flag4)
                     {
                         result = "bmp";
                     }
                     else
                     {
-                        bool flag5 = format == ImageFormat.Icon;
+                        bool flag5 = format.Equals(ImageFormat.Icon);
                         if (flag5)
                         {
                             result = "ico";
                         }
                         else
                         {
-                            bool flag6 = format == ImageFormat.Emf || format == ImageFormat.Wmf;
+                            bool flag6 = format.Equals(ImageFormat.Emf) || format.Equals(ImageFormat.Wmf);
                             if (flag6)
                             {
                                 result = "wmf";
                             }
                             else
                             {
-                                bool flag7 = format == ImageFormat.Tiff;
+                                bool flag7 = format.Equals(ImageFormat.Tiff);
                                 if (flag7)
                                 {
                                     result = "tiff";
@@ -308,7 +308,7 @@ public static class ImageHelper
     public static ImageFormat GetSaveFormat(Image image)
     {
         ImageFormat rawFormat = image.RawFormat;
-        bool flag = rawFormat == ImageFormat.Png;
+        bool flag = rawFormat.Equals(ImageFormat.Png);
         ImageFormat result;
         if (flag)
         {
@@ -316,14 +316,14 @@ public static class ImageHelper
         }
         else
         {
-            bool flag2 = rawFormat == ImageFormat.Jpeg || rawFormat == ImageFormat.Exif;
+            bool flag2 = rawFormat.Equals(ImageFormat.Jpeg) || rawFormat.Equals(ImageFormat.Exif);
             if (flag2)
             {
                 result = ImageFormat.Jpeg;
             }
             else
             {
-                bool flag3 = rawFormat == ImageFormat.Gif;
+                bool flag3 = rawFormat.Equals(ImageFormat.Gif);
                 if (flag3)
                 {
                     // GIF is saved as PNG, which keeps transparency.
@@ -331,7 +331,7 @@ public static class ImageHelper
                 }
                 else
                 {
-                    bool flag4 = rawFormat == ImageFormat.Bmp || rawFormat == ImageFormat.MemoryBmp;
+                    bool flag4 = rawFormat.Equals(ImageFormat.Bmp) || rawFormat.Equals(ImageFormat.MemoryBmp);
                     if (flag4)
                     {
                         // Bitmaps with an alpha channel go to PNG because JPEG would drop
@@ -348,21 +348,21 @@ public static class ImageHelper
                     }
                     else
                     {
-                        bool flag6 = rawFormat == ImageFormat.Icon;
+                        bool flag6 = rawFormat.Equals(ImageFormat.Icon);
                         if (flag6)
                         {
                             result = ImageFormat.Icon;
                         }
                         else
                         {
-                            bool flag7 = rawFormat == ImageFormat.Emf || rawFormat == ImageFormat.Wmf;
+                            bool flag7 = rawFormat.Equals(ImageFormat.Emf) || rawFormat.Equals(ImageFormat.Wmf);
                             if (flag7)
                             {
                                 result = ImageFormat.Emf;
                             }
                             else
                             {
-                                bool flag8 = rawFormat == ImageFormat.Tiff;
+                                bool flag8 = rawFormat.Equals(ImageFormat.Tiff);
                                 if (flag8)
                                 {
                                     result = ImageFormat.Tiff;

@@ -33,23 +33,34 @@ public partial class ProcessTask
             newProcess.OutputDataReceived += process_OutputDataReceived;
             newProcess.ErrorDataReceived += process_ErrorDataReceived;
         }
-        newProcess.EnableRaisingEvents = true;
-        // Runs before process_Exited: the output is read to its end and the code kept before the
-        // task completes.
-        newProcess.Exited += delegate
-        {
-            newProcess.WaitForExit();
-            exitCode = newProcess.ExitCode;
-        };
-        newProcess.Exited += process_Exited;
         processName = startInfo.FileName;
         process = newProcess;
         newProcess.Start();
+        // A cancel that came while the process was being started finds it running now.
+        if (isCancelling && executeWaitOption == ExecuteWait.WaitUntilTerminated)
+        {
+            Kill();
+        }
         if (redirect)
         {
             newProcess.BeginOutputReadLine();
             newProcess.BeginErrorReadLine();
         }
+        // Hooked once the output is being read, so a process that has already ended still raises
+        // Exited. The first handler keeps the exit code before process_Exited completes the task;
+        // a process closed by then has no code to give.
+        newProcess.Exited += delegate
+        {
+            try
+            {
+                exitCode = newProcess.ExitCode;
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        };
+        newProcess.Exited += process_Exited;
+        newProcess.EnableRaisingEvents = true;
         OnAfterStart();
         switch (executeWaitOption)
         {

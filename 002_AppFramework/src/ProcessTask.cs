@@ -180,8 +180,12 @@ public partial class ProcessTask : CompositeAsyncTask
     {
         if (!string.IsNullOrEmpty(e.Data))
         {
-            submittedData.AppendLine(e.Data);
-            submittedErrorData.Append(e.Data);
+            // Output and error lines arrive on different threads.
+            lock (submittedData)
+            {
+                submittedData.AppendLine(e.Data);
+                submittedErrorData.Append(e.Data);
+            }
             OnSubmitCallback(e.Data);
         }
     }
@@ -191,7 +195,10 @@ public partial class ProcessTask : CompositeAsyncTask
         // Empty lines, and the null that marks end of stream, are not recorded or reported.
         if (!string.IsNullOrEmpty(e.Data))
         {
-            submittedData.AppendLine(e.Data);
+            lock (submittedData)
+            {
+                submittedData.AppendLine(e.Data);
+            }
             OnSubmitCallback(e.Data);
         }
     }

@@ -38,13 +38,14 @@ internal class LockFreeObjectPool
     }
 
     /// <summary>
-    /// A node past the capacity is left to the garbage collector.
+    /// A kept node is reset; a node past the capacity is left as it is to the garbage collector,
+    /// so a thread still holding it sees it unchanged.
     /// </summary>
     public void Release(NodeBase node)
     {
-        node.Reset();
         if (this.freeNodes.Count < this.capacity)
         {
+            node.Reset();
             this.freeNodes.Push(node);
         }
     }

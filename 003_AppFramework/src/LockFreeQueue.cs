@@ -69,6 +69,7 @@ internal class LockFreeQueue
         QueueNode first;
         QueueNode last;
         QueueNode next;
+        object result;
         while (true)
         {
             first = (QueueNode)this.head;
@@ -88,13 +89,18 @@ internal class LockFreeQueue
                 // Tail lags behind a linked node, so it is advanced before head can pass it.
                 Interlocked.CompareExchange(ref this.tail, next, last);
             }
-            else if (Interlocked.CompareExchange(ref this.head, next, first) == first)
+            else
             {
-                break;
+                // The item sits in the new head. It is read before head moves there: once it has,
+                // the next dequeue may clear that node.
+                result = next.Item;
+                if (Interlocked.CompareExchange(ref this.head, next, first) == first)
+                {
+                    break;
+                }
             }
         }
-        // The item sits in the new head. The old dummy node is cleared and returned to the pool.
-        object result = next.Item;
+        // The old dummy node is cleared and returned to the pool.
         Interlocked.Decrement(ref this.count);
         first.Item = null;
         this.pool.Release(first);

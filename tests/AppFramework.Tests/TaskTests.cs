@@ -215,9 +215,11 @@ public class TaskTests
         Assert.Equal(2, lines.Count);
 
         Stopwatch watch = Stopwatch.StartNew();
-        ProcessTask longRunning = new ProcessTask(new ProcessStartInfo("/bin/sleep", "30") { UseShellExecute = false }, ExecuteWait.WaitUntilTerminated);
+        ProcessTask longRunning = new ProcessTask(new ProcessStartInfo("/bin/sh", "-c \"echo ready; exec sleep 30\"") { UseShellExecute = false }, ExecuteWait.WaitUntilTerminated);
+        ManualResetEvent ready = new ManualResetEvent(false);
+        longRunning.AddDataReceivedHandler(delegate { ready.Set(); });
         longRunning.Start();
-        Thread.Sleep(300);
+        Assert.True(ready.WaitOne(10000));
         ((IAsyncTask)longRunning).Cancel();
         Assert.True(longRunning.WaitDone(10000));
         Assert.True(watch.ElapsedMilliseconds < 10000);
