@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using Newtonsoft.Json.Linq;
+using Syromex.AppFramework.Foundation;
+using Syromex.AppFramework.Services;
+using Syromex.AppFramework.Tasks;
+using Xunit;
+
+[Collection("member token file")]
+public class MemberTests
+{
+    internal class FakeSession : MemberTokenStore, IMemberSession
+    {
+        public Exception DownloadError;
+        public IDeviceCollection Devices { get { return null; } }
+        public IAsyncTask StartSync(object state) { return null; }
+        public IAsyncTask StartUpload(IStream stream, string name, object state) { return null; }
+        public IAsyncTask StartLink(string source, string target, object state) { return null; }
+        public IAsyncTask StartDownload(IStream stream, string name, object state) { return null; }
+        public IDownloadFileTask StartFileDownload(object state) { throw DownloadError; }
+        public IAsyncTask Start(object state) { return null; }
+        public event AsyncTaskCompletedEventHandler StatusChanged { add { } remove { } }
+        public event EventHandler InfoChanged { add { } remove { } }
+        public event EventHandler LicenseChanged { add { } remove { } }
+    }
+
+    private class FakeFunction : IFunctionInfo
+    {
+        public string Id { get { return "f1"; } }
+        public string Name { get { return "Editor"; } }
+        public string Description { get { return "Edits"; } }
+        public string PictureUrl { get { return "http://127.0.0.1/p.png"; } }
+    }
+
+    private class FakeLicense : ILicenseInfo
+    {
+        public IFunctionInfo Holder() { return new FakeFunction(); }
+        public string Key() { return "k"; }
+        public LicenseType Kind() { return LicenseType.None; }
+        public DateTime Expiry() { return new DateTime(2030, 1, 1); }
+        public int SeatCount() { return 1; }
+        public int UsedSeats() { return 2; }
+        public int MaxSeats() { return 3; }
+        public int GracePeriodDays() { return 4; }
+        public bool IsTrial() { return true; }
+        public string[] Features() { return new string[0]; }
+        public AuthorizationStatus CheckStatus(string feature) { return AuthorizationStatus.None; }
+        public IAsyncTask BeginVerify(string code, object state) { return null; }
+        public string Email() { return ""; }
+        public void Email(string value) { }
+        public bool IsActive() { return false; }
+        public bool IsValid() { return false; }
+    }
+
+    private static JObject LoginReply(string expires)
+    {
+        return new JObject(new JProperty("access_token", "at"), new JProperty("access_token_expires", expires),
+            new JProperty("refresh_token", "rt"), new JProperty("refresh_token_expires", "86400"),
+            new JProperty("member_id", "m-1"), new JProperty("is_blacklist", false), new JProperty("is_tuser", 1));
+    }
+
+    [Fact]
+    public void TokenStoreSavesLoadsClearsAndExpires()
+    {
+        string path = PathHelper.GetTokenStorePath();
+        try
+        {
+            MemberTokenStore store = new MemberTokenStore();
+            store.ReadFromJson(LoginReply("3600"), DateTime.Now);
+            store.SetUserName("zoe");
+            store.SetEmail("zoe@example.org");
+            ((IDocumentInfo)store).Owner("Zoë");
+            store.SaveToken();
+            string saved = File.ReadAllText(path);
+            Assert.Equal((byte)'<', File.ReadAllBytes(path)[0]);
+
+            MemberTokenStore loaded = new MemberTokenStore();
+            Assert.True(loaded.IsTokenValid());
+            IDocumentInfo view = loaded;
+            Assert.Equal("m-1", view.Path());
+            Assert.Equal("zoe", view.GetUserName());
+            Assert.Equal("zoe@example.org", view.Label());
+            Assert.Equal("Zoë", view.Comment());
+            Assert.Equal("http://forum.example/forum/", view.Author());
+            Assert.True(view.IsReadOnly());
+            loaded.SaveToken();
+            Assert.Equal(saved, File.ReadAllText(path));
+
+            loaded.ClearToken();
+            Assert.False(new MemberTokenStore().IsTokenValid());
+            Assert.Equal("", ((IDocumentInfo)new MemberTokenStore()).Path());
+
+            MemberTokenStore expired = new MemberTokenStore();
+            expired.ReadFromJson(LoginReply("-10"), DateTime.Now);
+            Assert.False(expired.IsTokenValid());
+            File.WriteAllText(path, "<TokenStore><Blacklist>maybe</Blacklist></TokenStore>");
+            Assert.False(new MemberTokenStore().IsTokenValid());
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void SignInResultFeedsTheMemberSession()
+    {
+        string path = PathHelper.GetTokenStorePath();
+        try
+        {
+            MemberSession.Reset();
+            MemberSession session = MemberSession.Current();
+            Assert.Same(session, MemberSession.Current());
+            session.method_11(LoginReply("3600"), DateTime.Now);
+            session.method_17().method_0(new JObject(new JProperty("f1", 1)));
+            session.method_18(new JObject(new JProperty("uid", "u-9"), new JProperty("nick_name", "Z"), new JProperty("email", "z@example.org"),
+                new JProperty("first_name", "Zo"), new JProperty("last_name", "E"), new JProperty("created_date", "2020-02-03T04:05:06Z")));
+            MemberSession.Reset();
+            MemberSession reloaded = MemberSession.Current();
+            Assert.NotSame(session, reloaded);
+            Assert.True(reloaded.IsTokenValid());
+            Assert.Equal("u-9", reloaded.GetMemberUid());
+            Assert.Equal("Z", ((IDocumentInfo)reloaded).Description());
+            Assert.Equal(new DateTime(2020, 2, 3, 4, 5, 6, DateTimeKind.Utc), ((IDocumentInfo)reloaded).CreatedAt().ToUniversalTime());
+        }
+        finally
+        {
+            MemberSession.Reset();
+            File.Delete(path);
+        }
+
+        Assert.Equal("ü x", BrowserHelper.ParseQueryString("?cc=%FC%20x&n=1", Encoding.GetEncoding("ISO-8859-1"))["cc"]);
+        Assert.Equal("ü", BrowserHelper.ParseQueryString("cc=%C3%BC", Encoding.UTF8)["cc"]);
+        Assert.Equal(new DateTime(2001, 9, 9, 1, 46, 40, DateTimeKind.Utc), UnixTime.ToDateTime(1000000000));
+        DateTime when = new DateTime(2021, 3, 4, 5, 6, 7, DateTimeKind.Local);
+        Assert.Equal(when, DateHelper.ParseDate(DateHelper.FormatDate(when), DateTime.MinValue));
+        Assert.Equal(DateTime.MaxValue, DateHelper.ParseDate("not a date", DateTime.MaxValue));
+        BrowserHelper.ApplyDefaults();
+        using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(BrowserHelper.BrowserEmulationKeyPath))
+            Assert.Contains(BrowserHelper.BrowserEmulationMode, Array.ConvertAll(key.GetValueNames(), key.GetValue));
+    }
+
+    [Fact]
+    public void MemberAndLicenseInfoAreBuiltFromTheirSources()
+    {
+        string path = PathHelper.GetTokenStorePath();
+        try
+        {
+            FakeSession session = new FakeSession();
+            session.SetUserName("zoe");
+            ((IDocumentInfo)session).Comment("nick");
+            ((IDocumentInfo)session).Owner("first");
+            ((IDocumentInfo)session).Location("last");
+            session.SetAvatarUrl("http://127.0.0.1/a.png");
+            session.DownloadError = new IOException("no avatar");
+            StringWriter log = new StringWriter();
+            TextWriterTraceListener listener = new TextWriterTraceListener(log);
+            Trace.Listeners.Add(listener);
+            WAFMemberInfo member = new WAFMemberInfo(session, new CrashReporter());
+            Assert.Null(member.GetAvatarFile(null));
+            Trace.Listeners.Remove(listener);
+            Assert.Contains("GetAvatarFile Error: ", log.ToString());
+            Assert.Contains("no avatar", log.ToString());
+            Assert.Equal("zoe", member.UserName);
+            Assert.Equal("nick", member.NickName);
+            Assert.Equal("first", member.FirstName);
+            Assert.Equal("last", member.LastName);
+            Assert.Equal("http://127.0.0.1/a.png", member.AvatarUrl);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+
+        WAFLicenseInfo license = new WAFLicenseInfo(new FakeLicense());
+        Assert.Equal("Editor", license.Name);
+        Assert.Equal("http://127.0.0.1/p.png", license.PictureUrl);
+        Assert.Equal(new DateTime(2030, 1, 1), license.ExpireDate);
+        Assert.Equal(new[] { 1, 2, 3, 4 }, new[] { license.RemainingDays, license.UsableNumber, license.UsedNumber, license.RemainingNumber });
+    }
+}
