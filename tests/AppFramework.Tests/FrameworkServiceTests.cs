@@ -100,6 +100,20 @@ public class FrameworkServiceTests
         Assert.False(WAF.WAFServicesIsLocalServer);
         Assert.False(WAF.IsUpdating);
         Assert.Equal(string.Empty, WAF.ProductCode);
+        try
+        {
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(AppConstants.RegistryPathIafSuite))
+                key.SetValue(WAF.ProductCodeValue, "P-1");
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(AppConstants.RegistryPathWafCX))
+                key.SetValue("P-1", "sku-pro");
+            Assert.Equal("P-1", WAF.ProductCode);
+            Assert.Equal("sku-pro", SkuManager.Sku);
+        }
+        finally
+        {
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(AppConstants.RegistryPathIafSuite, false);
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(AppConstants.RegistryPathWafCX, false);
+        }
         IntPtr seen = IntPtr.Zero;
         Assert.Equal(DialogResult.OK, WindowHelper.InvokeForDialogResult(delegate(IntPtr handle, object state) { seen = handle; return (DialogResult)state; }, (IntPtr)5, DialogResult.OK));
         Assert.Equal((IntPtr)5, seen);

@@ -187,7 +187,6 @@ public class HelperTests
         {
             Registry.CurrentUser.DeleteSubKeyTree(path, false);
         }
-        Assert.Equal("sku-ween", SkuManager.Sku);
     }
 
     [Fact]

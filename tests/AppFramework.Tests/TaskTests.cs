@@ -146,6 +146,18 @@ public class TaskTests
         Assert.True(endless.WaitDone(5000));
         Assert.Equal(TaskCompletedStatus.Cancelled, ((IAsyncTask)endless).CompletedStatus);
         Assert.True(waiter.WaitAll(quick));
+
+        ManualResetEvent childStarted = new ManualResetEvent(false);
+        CompositeAsyncTask child = WaitUntilCancelled(childStarted);
+        child.Start();
+        Assert.True(childStarted.WaitOne(5000));
+        CompositeAsyncTask waitingParent = new CompositeAsyncTask(delegate(CompositeAsyncTask self, object state) { return self.WaitForTask(child); }, null);
+        waitingParent.Start();
+        Thread.Sleep(100);
+        ((IAsyncTask)waitingParent).Cancel();
+        Assert.True(child.WaitDone(5000));
+        Assert.True(waitingParent.WaitDone(5000));
+        Assert.Equal(TaskCompletedStatus.Cancelled, ((IAsyncTask)waitingParent).CompletedStatus);
     }
 
     private static CompositeAsyncTask Outcome(bool success, bool cancel, List<string> ran, string name)
@@ -213,6 +225,7 @@ public class TaskTests
         Assert.Contains("one", task.GetOutput());
         Assert.Contains("two", task.GetOutput());
         Assert.Equal(2, lines.Count);
+        Assert.True(new ProcessTask(ExecuteWait.NoWait, (GenericEventHandler)null, null).StartProcess(true, "/bin/true"));
 
         Stopwatch watch = Stopwatch.StartNew();
         ProcessTask longRunning = new ProcessTask(new ProcessStartInfo("/bin/sh", "-c \"echo ready; exec sleep 30\"") { UseShellExecute = false }, ExecuteWait.WaitUntilTerminated);

@@ -4,8 +4,8 @@ using Microsoft.Win32;
 namespace Syromex.AppFramework.Foundation {
     /// <summary>
     /// The framework as this process sees it. ProductCode, the local-server flag and the update
-    /// flags are values under HKLM\Software\WafCX; ExceptionServices is the framework's exception
-    /// service from its COM server, or null where it cannot be activated.
+    /// flags are values of the framework's key HKLM\Software\Dormetia\IAF; ExceptionServices is
+    /// the framework's exception service from its COM server, or null where it cannot be activated.
     /// </summary>
     public static class WAF {
         public const string ProductCodeValue = "ProductCode";
@@ -54,7 +54,7 @@ namespace Syromex.AppFramework.Foundation {
         }
 
         private static object ReadValue(string name) {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(AppConstants.RegistryPathWafCX, false)) {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(AppConstants.RegistryPathIafSuite, false)) {
                 return key == null ? null : key.GetValue(name);
             }
         }
