@@ -25,11 +25,6 @@ public class HttpTaskBase : CompositeAsyncTask
 		this.url = url;
 	}
 
-	public string Url
-	{
-		get { return url; }
-	}
-
 	/// <summary>
 	/// A WebException fails the task with the HTTP status code (or the WebExceptionStatus when
 	/// there is no response) and its message.
