@@ -29,7 +29,7 @@ public static class TextCipher
 				byte[] cipher = encryptor.TransformFinalBlock(plain, 0, plain.Length);
 				output.Write(cipher, 0, cipher.Length);
 			}
-			byte[] tag = ComputeTag(macKey, output.ToArray(), (int)output.Length);
+			byte[] tag = ComputeTag(macKey, output.GetBuffer(), (int)output.Length);
 			output.Write(tag, 0, tag.Length);
 			return Convert.ToBase64String(output.ToArray());
 		}

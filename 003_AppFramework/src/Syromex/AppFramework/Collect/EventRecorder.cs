@@ -6,7 +6,7 @@ using System.Threading;
 namespace Syromex.AppFramework.Collect {
     /// <summary>
     /// One collected unit waiting to be sent; with a pending folder its XML waits there too until
-    /// it is sent.
+    /// the unit is handed to the uploader.
     /// </summary>
     internal class PendingDataItem {
         private readonly WSDataUnit unit;
