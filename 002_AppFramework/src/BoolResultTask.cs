@@ -48,13 +48,16 @@ public partial class BoolResultTask : CompositeAsyncTask,IAsyncTask
     }
 
     /// <summary>
-    /// A handler added after completion would otherwise never fire, so completion is raised again
-    /// whenever one is added.
+    /// A handler added before completion is raised fires by raising it. One added after completion
+    /// has been called by the Completed add accessor already, so it is taken off the list again.
     /// </summary>
     protected override void OnCompletedHandlerAdded(AsyncTaskCompletedEventHandler handler)
     {
         base.OnCompletedHandlerAdded(handler);
-        OnCompleted();
+        if (isCompleted)
+            asyncTaskCompletedEventHandler -= handler;
+        else
+            OnCompleted();
     }
 
     public override object Result

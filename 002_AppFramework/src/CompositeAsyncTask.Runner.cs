@@ -148,6 +148,14 @@ public partial class CompositeAsyncTask
         SetState(AsyncTaskState.Waiting);
         try
         {
+            // Each task's own wait is started once, so a task that completes when waited on (a
+            // ready BoolResultTask) is seen done.
+            foreach (IAsyncTask task in tasks)
+            {
+                AsyncTaskBase waitable = task as AsyncTaskBase;
+                if (waitable != null)
+                    waitable.WaitDone(0);
+            }
             while (true)
             {
                 IAsyncTask found = null;

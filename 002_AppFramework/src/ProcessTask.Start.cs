@@ -47,12 +47,13 @@ public partial class ProcessTask
             newProcess.BeginErrorReadLine();
         }
         // Hooked once the output is being read, so a process that has already ended still raises
-        // Exited. The first handler keeps the exit code before process_Exited completes the task;
-        // a process closed by then has no code to give.
+        // Exited. The first handler reads the output to its end and keeps the exit code before
+        // process_Exited completes the task; a process closed by then has no code to give.
         newProcess.Exited += delegate
         {
             try
             {
+                WaitForOutputEnd(newProcess);
                 exitCode = newProcess.ExitCode;
             }
             catch (InvalidOperationException)
@@ -68,10 +69,22 @@ public partial class ProcessTask
                 SetTimedOut(!WaitForInputIdle(-1));
                 break;
             case ExecuteWait.WaitUntilTerminated:
-                newProcess.WaitForExit();
+                WaitForOutputEnd(newProcess);
                 exitCode = newProcess.ExitCode;
                 processCompleted = true;
                 break;
+        }
+    }
+
+    /// <summary>
+    /// Waits for the exit and the end of the output. The runner and the exit handler both wait,
+    /// and the platform's wait for the end of the output is not safe on two threads at once.
+    /// </summary>
+    private static void WaitForOutputEnd(Process process)
+    {
+        lock (process)
+        {
+            process.WaitForExit();
         }
     }
 }

@@ -55,7 +55,13 @@ public partial class ProcessTask : CompositeAsyncTask
     protected override void DisposeManagedResources(bool disposing)
     {
         if (executeWaitOption == ExecuteWait.WaitUntilTerminated)
+        {
+            // A running task is cancelled before its process is killed, so the exit ends it
+            // Cancelled.
+            if (disposing && !isCompleted)
+                OnCancelRequested();
             CloseProcess(true);
+        }
         base.DisposeManagedResources(disposing);
     }
 
@@ -244,7 +250,10 @@ public partial class ProcessTask : CompositeAsyncTask
     /// </summary>
     public string GetOutput()
     {
-        return submittedData.ToString();
+        lock (submittedData)
+        {
+            return submittedData.ToString();
+        }
     }
     #endregion
 

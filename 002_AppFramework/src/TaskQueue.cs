@@ -20,13 +20,17 @@ public class TaskQueue : CompositeAsyncTask,ITaskCollection
     }
 
     /// <summary>
-    /// Null tasks are silently ignored, so the queue never holds null.
+    /// Null tasks are silently ignored, so the queue never holds null. The completion of each
+    /// task reaches OnChildCompleted.
     /// </summary>
     public void Enqueue(IAsyncTask asyncTask)
     {
         if (asyncTask != null)
         {
             taskList.Enqueue(asyncTask);
+            AsyncTaskBase task = asyncTask as AsyncTaskBase;
+            if (task != null)
+                task.Completed += OnChildCompleted;
         }
     }
 

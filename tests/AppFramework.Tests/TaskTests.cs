@@ -196,10 +196,17 @@ public class TaskTests
         Assert.Equal("main,b", string.Join(",", ran));
         Assert.Equal(2, ((ITaskCollection)list).TaskArray.Length);
 
-        TaskQueue queue = new TaskQueue(null, null);
-        queue.Enqueue(main);
+        List<object> children = new List<object>();
+        TaskQueue queue = new TaskQueue(null, delegate(object sender, AsyncTaskCompletedEventArgs e) { children.Add(sender); children.Add(e.Status); }, null);
+        CompositeAsyncTask failing = Outcome(false, false, ran, "c");
+        CompositeAsyncTask succeeding = Outcome(true, false, ran, "d");
+        queue.Enqueue(failing);
         queue.Enqueue(null);
-        Assert.Equal(new IAsyncTask[] { main }, queue.TaskArray);
+        queue.Enqueue(succeeding);
+        Assert.Equal(new IAsyncTask[] { failing, succeeding }, queue.TaskArray);
+        failing.Start(true);
+        succeeding.Start(true);
+        Assert.Equal(new object[] { failing, TaskCompletedStatus.Failed, succeeding, TaskCompletedStatus.Success }, children);
     }
 
     [Fact]
@@ -211,6 +218,16 @@ public class TaskTests
         Assert.Equal(TaskCompletedStatus.Failed, completed.Status);
         Assert.Equal(false, task.Result);
         Assert.Equal("content", new BoolResultTask(true, "content", null).Result);
+
+        int lateCalls = 0;
+        task.Completed += delegate { Interlocked.Increment(ref lateCalls); };
+        Assert.Equal(false, task.Result);
+        Thread.Sleep(200);
+        Assert.Equal(1, lateCalls);
+
+        CompositeAsyncTask waiter = new CompositeAsyncTask();
+        Assert.True(waiter.WaitFor(new BoolResultTask(true, (AsyncTaskCompletedEventHandler)null, null), 1000));
+        Assert.NotNull(waiter.WaitAny(new BoolResultTask(true, (AsyncTaskCompletedEventHandler)null, null)));
     }
 
     [Fact]
@@ -237,6 +254,24 @@ public class TaskTests
         Assert.True(longRunning.WaitDone(10000));
         Assert.True(watch.ElapsedMilliseconds < 10000);
         Assert.Equal(TaskCompletedStatus.Cancelled, ((IAsyncTask)longRunning).CompletedStatus);
+
+        for (int run = 0; run < 5; run++)
+        {
+            ProcessTask counting = new ProcessTask(new ProcessStartInfo("/bin/sh", "-c \"seq 1 3000; exit 5\"") { UseShellExecute = false }, ExecuteWait.WaitUntilTerminated);
+            int linesAtCompletion = 0;
+            counting.Completed += delegate { linesAtCompletion = counting.GetOutput().Split('\n').Length - 1; };
+            counting.Start(false);
+            Assert.True(counting.WaitDone(10000));
+            Assert.Equal(3000, linesAtCompletion);
+            Assert.Equal(5, counting.GetExitCode());
+
+            ProcessTask disposed = new ProcessTask(new ProcessStartInfo("/bin/sh", "-c \"exec sleep 30\"") { UseShellExecute = false }, ExecuteWait.WaitUntilTerminated);
+            disposed.Start(false);
+            Thread.Sleep(50);
+            ((IDisposable)disposed).Dispose();
+            Assert.True(disposed.WaitDone(10000));
+            Assert.Equal(TaskCompletedStatus.Cancelled, ((IAsyncTask)disposed).CompletedStatus);
+        }
     }
 
     [Fact]
