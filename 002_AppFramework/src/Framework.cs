@@ -761,8 +761,7 @@ public static class JsonFileSerializer
                 if (marker == EncryptedMarker)
                 {
                     content = reader.ReadToEnd();
-                    // Decryption is called with UTF-8, whatever encoding the caller passes.
-                    content = TextCipher.Decrypt(content, Key, Encoding.UTF8);
+                    content = TextCipher.Decrypt(content, Key, encoding);
                     return DeserializeJson(content);
                 }
                 if (marker == Base64Marker)
@@ -863,7 +862,7 @@ public static class XmlFileSerializer
                 if (marker == EncryptedMarker)
                 {
                     content = reader.ReadToEnd();
-                    content = TextCipher.Decrypt(content, Key, Encoding.UTF8);
+                    content = TextCipher.Decrypt(content, Key, encoding);
                     return ParseXml(content);
                 }
                 if (marker == Base64Marker)

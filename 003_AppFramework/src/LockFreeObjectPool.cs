@@ -2,8 +2,8 @@ using System.Collections.Concurrent;
 using System.Threading;
 
 /// <summary>
-/// Hands out nodes from its factory and keeps released ones, reset, for reuse, up to its capacity.
-/// With preallocate the pool starts full. The free list is a lock-free stack.
+/// Hands out the nodes it holds, then new ones from its factory. With preallocate it starts with
+/// capacity nodes. The free list is a lock-free stack.
 /// </summary>
 internal class LockFreeObjectPool
 {
@@ -13,18 +13,11 @@ internal class LockFreeObjectPool
 
     private ConcurrentStack<NodeBase> freeNodes = new ConcurrentStack<NodeBase>();
 
-    private int capacity;
-
     public LockFreeObjectPool(NodeFactory factory, bool preallocate, int capacity)
     {
         this.factory = factory;
         this.preallocate = preallocate;
         this.Reset(capacity);
-    }
-
-    public int FreeCount
-    {
-        get { return this.freeNodes.Count; }
     }
 
     public NodeBase Acquire()
@@ -38,20 +31,7 @@ internal class LockFreeObjectPool
     }
 
     /// <summary>
-    /// A kept node is reset; a node past the capacity is left as it is to the garbage collector,
-    /// so a thread still holding it sees it unchanged.
-    /// </summary>
-    public void Release(NodeBase node)
-    {
-        if (this.freeNodes.Count < this.capacity)
-        {
-            node.Reset();
-            this.freeNodes.Push(node);
-        }
-    }
-
-    /// <summary>
-    /// Drops the kept nodes and takes the new capacity.
+    /// Drops the held nodes; with preallocate it holds capacity new ones.
     /// </summary>
     public void Reset(int capacity)
     {
@@ -60,7 +40,6 @@ internal class LockFreeObjectPool
         {
             nodes.Push(this.factory.CreateNode());
         }
-        this.capacity = capacity;
         Interlocked.Exchange(ref this.freeNodes, nodes);
     }
 }

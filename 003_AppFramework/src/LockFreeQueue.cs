@@ -100,10 +100,10 @@ internal class LockFreeQueue
                 }
             }
         }
-        // The old dummy node is cleared and returned to the pool.
+        // The old dummy node is cleared and left to the garbage collector, not returned to the pool:
+        // another thread may still hold it, and a reused node would let its stale compare succeed.
         Interlocked.Decrement(ref this.count);
         first.Item = null;
-        this.pool.Release(first);
         return result;
     }
 

@@ -89,8 +89,8 @@ internal class MemberTokenStore : TokenStoreBase, IDocumentInfo {
     public void ReadFromJson(JObject response, DateTime receivedTime) {
         // Expiry is worked out from receivedTime, so pass the time the response arrived and not
         // the time it is handled.
-        this.UpdateAccessToken(new TokenValue(response.Value<string>("access_token"), receivedTime, response.Value<string>("access_token_expires")));
-        this.UpdateRefreshToken(new TokenValue(response.Value<string>("refresh_token"), receivedTime, response.Value<string>("refresh_token_expires")));
+        this.UpdateAccessToken(new TokenValue(response.Value<string>("access_token"), receivedTime, response["access_token_expires"]));
+        this.UpdateRefreshToken(new TokenValue(response.Value<string>("refresh_token"), receivedTime, response["refresh_token_expires"]));
 
         this.SetMemberId(response.Value<string>("member_id"));
         // Value<bool> and Value<int> on a missing key throw, so the response must hold

@@ -1,9 +1,10 @@
 using System;
 using System.Xml;
+using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// A token with the time it expires. The expiry of a login reply is a number of seconds from the
-/// time the reply was received, or a date.
+/// time the reply was received, or a date; a date keeps its time zone.
 /// </summary>
 internal class TokenValue
 {
@@ -16,11 +17,15 @@ internal class TokenValue
         this.Clear();
     }
 
-    public TokenValue(string token, DateTime received, string expires)
+    public TokenValue(string token, DateTime received, JToken expires)
     {
         this.token = token;
         long seconds;
-        this.expires = long.TryParse(expires, out seconds) ? received.AddSeconds(seconds) : DateHelper.ParseDate(expires, received);
+        string text = (string)expires;
+        if (expires != null && expires.Type == JTokenType.Date)
+            this.expires = (DateTime)expires;
+        else
+            this.expires = long.TryParse(text, out seconds) ? received.AddSeconds(seconds) : DateHelper.ParseDate(text, received);
     }
 
     /// <summary>
@@ -49,11 +54,11 @@ internal class TokenValue
     }
 
     /// <summary>
-    /// Set and not yet expired by the framework's clock.
+    /// Set and not yet expired by the framework's clock, both taken as universal time.
     /// </summary>
     public bool IsValid()
     {
-        return !string.IsNullOrEmpty(this.token) && DateClock.CurrentTime() < this.expires;
+        return !string.IsNullOrEmpty(this.token) && DateClock.CurrentUtcTime() < this.expires.ToUniversalTime();
     }
 
     public void CopyFrom(TokenValue other)

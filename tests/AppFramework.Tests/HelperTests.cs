@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -203,17 +204,21 @@ public class HelperTests
         Assert.Equal("a", queue.TryDequeue(ref isEmpty));
         Assert.Equal("b", queue.TryDequeue(ref isEmpty));
         Assert.False(isEmpty);
+        queue.Enqueue(1);
+        queue.Reset(64);
+        Assert.Equal(0, queue.Count);
 
-        const int perProducer = 20000;
-        Task[] producers = Enumerable.Range(0, 2).Select(p => Task.Run(() =>
+        const int perProducer = 50000;
+        Stopwatch watch = Stopwatch.StartNew();
+        Task[] producers = Enumerable.Range(0, 4).Select(p => Task.Factory.StartNew(() =>
         {
             for (int i = 0; i < perProducer; i++)
                 queue.Enqueue(p * perProducer + i);
-        })).ToArray();
-        List<int>[] taken = { new List<int>(), new List<int>() };
-        Task[] consumers = Enumerable.Range(0, 2).Select(c => Task.Run(() =>
+        }, TaskCreationOptions.LongRunning)).ToArray();
+        List<int>[] taken = Enumerable.Range(0, 4).Select(c => new List<int>()).ToArray();
+        Task[] consumers = Enumerable.Range(0, 4).Select(c => Task.Factory.StartNew(() =>
         {
-            while (true)
+            while (watch.ElapsedMilliseconds < 30000)
             {
                 bool empty = false;
                 object item = queue.TryDequeue(ref empty);
@@ -222,45 +227,15 @@ public class HelperTests
                 else if (producers.All(t => t.IsCompleted) && queue.Count == 0)
                     return;
             }
-        })).ToArray();
+        }, TaskCreationOptions.LongRunning)).ToArray();
         Task.WaitAll(consumers);
         List<int> all = taken.SelectMany(t => t).OrderBy(i => i).ToList();
-        Assert.Equal(Enumerable.Range(0, 2 * perProducer), all);
+        Assert.Equal(Enumerable.Range(0, 4 * perProducer), all);
         foreach (List<int> part in taken)
-            foreach (int producer in new[] { 0, 1 })
+            foreach (int producer in Enumerable.Range(0, 4))
             {
                 List<int> order = part.Where(i => i / perProducer == producer).ToList();
                 Assert.Equal(order.OrderBy(i => i), order);
             }
-    }
-
-    [Fact]
-    public void ObjectPoolReusesReleasedNodesUpToItsCapacity()
-    {
-        LockFreeObjectPool pool = new LockFreeObjectPool(new DefaultNodeFactory(), false, 1);
-        QueueNode first = (QueueNode)pool.Acquire();
-        QueueNode second = (QueueNode)pool.Acquire();
-        first.Item = "x";
-        first.Next = second;
-        pool.Release(first);
-        pool.Release(second);
-        Assert.Equal(1, pool.FreeCount);
-        QueueNode reused = (QueueNode)pool.Acquire();
-        Assert.Same(first, reused);
-        Assert.Null(reused.Item);
-        Assert.Null(reused.Next);
-        Assert.NotSame(second, pool.Acquire());
-
-        pool = new LockFreeObjectPool(new DefaultNodeFactory(), true, 3);
-        Assert.Equal(3, pool.FreeCount);
-        pool.Reset(0);
-        Assert.Equal(0, pool.FreeCount);
-        pool.Release(new QueueNode());
-        Assert.Equal(0, pool.FreeCount);
-
-        LockFreeQueue queue = new LockFreeQueue(4);
-        queue.Enqueue(1);
-        queue.Reset(2);
-        Assert.Equal(0, queue.Count);
     }
 }

@@ -14,7 +14,11 @@ using Syromex.AppFramework.Services;
 using Syromex.AppFramework.Tasks;
 using Xunit;
 
-[Collection("member token file")]
+// The token file, the framework's clock and the machine's time zone are shared by the process.
+[CollectionDefinition("clock and token file", DisableParallelization = true)]
+public class ClockAndTokenFileCollection { }
+
+[Collection("clock and token file")]
 public class MemberTests
 {
     internal class FakeSession : MemberTokenStore, IMemberSession
@@ -67,10 +71,18 @@ public class MemberTests
             new JProperty("member_id", "m-1"), new JProperty("is_blacklist", false), new JProperty("is_tuser", 1));
     }
 
+    private static void UseTimeZone(string zone)
+    {
+        Environment.SetEnvironmentVariable("TZ", zone);
+        TimeZoneInfo.ClearCachedData();
+        DateClock.Start();
+    }
+
     [Fact]
     public void TokenStoreSavesLoadsClearsAndExpires()
     {
         string path = PathHelper.GetTokenStorePath();
+        string zoneBefore = Environment.GetEnvironmentVariable("TZ");
         try
         {
             MemberTokenStore store = new MemberTokenStore();
@@ -103,9 +115,22 @@ public class MemberTests
             Assert.False(expired.IsTokenValid());
             File.WriteAllText(path, "<TokenStore><Blacklist>maybe</Blacklist></TokenStore>");
             Assert.False(new MemberTokenStore().IsTokenValid());
+
+            foreach (string zone in new[] { "Asia/Tokyo", "America/New_York" })
+            {
+                UseTimeZone(zone);
+                MemberTokenStore dated = new MemberTokenStore();
+                dated.ReadFromJson(JObject.Parse(LoginReply(DateTime.UtcNow.AddHours(1).ToString("yyyy-MM-ddTHH:mm:ssZ")).ToString()), DateTime.Now);
+                Assert.True(dated.IsTokenValid());
+                dated.SaveToken();
+                Assert.True(new MemberTokenStore().IsTokenValid());
+                dated.ReadFromJson(JObject.Parse(LoginReply(DateTime.UtcNow.AddHours(-1).ToString("yyyy-MM-ddTHH:mm:ssZ")).ToString()), DateTime.Now);
+                Assert.False(dated.IsTokenValid());
+            }
         }
         finally
         {
+            UseTimeZone(zoneBefore);
             File.Delete(path);
         }
     }

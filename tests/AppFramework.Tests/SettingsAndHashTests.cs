@@ -19,21 +19,23 @@ public class SettingsAndHashTests : IDisposable
     }
 
     [Theory]
-    [InlineData(ResultCode.Unset, "{")]
-    [InlineData(ResultCode.Active, "B64\u0001")]
-    [InlineData(ResultCode.Inactive, "SAE\u0001")]
-    public void SettingsFilesRoundTripInEachFormat(ResultCode format, string start)
+    [InlineData(ResultCode.Unset, "{", "utf-8")]
+    [InlineData(ResultCode.Active, "B64\u0001", "utf-8")]
+    [InlineData(ResultCode.Inactive, "SAE\u0001", "utf-8")]
+    [InlineData(ResultCode.Inactive, "SAE\u0001", "utf-16")]
+    public void SettingsFilesRoundTripInEachFormat(ResultCode format, string start, string encodingName)
     {
+        Encoding encoding = Encoding.GetEncoding(encodingName);
         JObject settings = new JObject(new JProperty("name", "Zoë"), new JProperty("when", "2026-01-02T03:04:05Z"), new JProperty("count", 3));
         string jsonPath = Path.Combine(folder, "sub", "settings.json");
-        JsonFileSerializer.WriteJsonFile(settings, jsonPath, Encoding.UTF8, format);
-        Assert.StartsWith(start, File.ReadAllText(jsonPath, Encoding.UTF8));
-        Assert.True(JToken.DeepEquals(settings, JsonFileSerializer.ReadJsonFile(jsonPath, Encoding.UTF8)));
+        JsonFileSerializer.WriteJsonFile(settings, jsonPath, encoding, format);
+        Assert.StartsWith(start, File.ReadAllText(jsonPath, encoding));
+        Assert.True(JToken.DeepEquals(settings, JsonFileSerializer.ReadJsonFile(jsonPath, encoding)));
 
         XmlDocument document = XmlFileSerializer.ParseXml("<settings><name>Zoë</name></settings>");
         string xmlPath = Path.Combine(folder, "settings.xml");
-        XmlFileSerializer.WriteXmlFile(document, xmlPath, Encoding.UTF8, format);
-        Assert.Equal(document.OuterXml, XmlFileSerializer.ReadXmlFile(xmlPath, Encoding.UTF8).OuterXml);
+        XmlFileSerializer.WriteXmlFile(document, xmlPath, encoding, format);
+        Assert.Equal(document.OuterXml, XmlFileSerializer.ReadXmlFile(xmlPath, encoding).OuterXml);
     }
 
     [Fact]
