@@ -1,8 +1,7 @@
 /// <summary>
 /// The buffer state of a word-oriented block hash and the steps a concrete hash supplies.
 /// </summary>
-public abstract partial class BlockHashBase
-{
+public abstract partial class BlockHashBase {
 	/// <summary>
 	/// The partly filled word.
 	/// </summary>

@@ -2,8 +2,7 @@ using System;
 using System.Diagnostics;
 using Syromex.AppFramework.Tasks;
 
-public partial class ExecuteProcessTask
-{
+public partial class ExecuteProcessTask {
 	private int int_6;
 	private ProcessStartInfo processStartInfo_0;
 	private ExecuteWait executeWait_0;

@@ -4,7 +4,6 @@ using System.Diagnostics;
 public enum LogLevel
 {
 	Info,
-	Warning,
 	Error,
 }
 

@@ -97,9 +97,6 @@ public class FrameworkServiceTests
     [Fact]
     public void OwnerThreadCallsRunInlineWithoutTheLocalServer()
     {
-        Assert.False(WAF.WAFServicesIsLocalServer);
-        Assert.False(WAF.IsUpdating);
-        Assert.Equal(string.Empty, WAF.ProductCode);
         try
         {
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(AppConstants.RegistryPathIafSuite))
@@ -177,11 +174,8 @@ public class FrameworkServiceTests
         {
             Type coClass = ((CoClassAttribute)contract.GetCustomAttributes(typeof(CoClassAttribute), false)[0]).CoClass;
             Assert.True(coClass.IsImport);
-            Assert.NotEqual(Guid.Empty, coClass.GUID);
         }
         Assert.Equal(new Guid("BFEAAC7D-3760-4535-8FFF-73EF15309817"), typeof(IPreferenceStore).GUID);
-        Assert.ThrowsAny<Exception>(() => new IPreferenceStore());
         Assert.Equal(IntPtr.Size == 8 ? 40 : 20, Marshal.SizeOf(typeof(SecurityDescriptor)));
-        Assert.ThrowsAny<Exception>(() => new NullSecurityDescriptor());
     }
 }

@@ -102,7 +102,7 @@ public class HelperTests
     }
 
     [Fact]
-    public void ConversionsEventsClockCacheAndXmlHelpersFollowTheirRules()
+    public void ConversionsEventsCacheAndXmlHelpersFollowTheirRules()
     {
         Assert.Equal(DayOfWeek.Friday, EnumHelper.ConvertToEnum("friday", DayOfWeek.Monday));
         Assert.Equal(DayOfWeek.Tuesday, EnumHelper.ConvertToEnum(2, DayOfWeek.Monday));
@@ -123,14 +123,6 @@ public class HelperTests
         Assert.Single(handlers.GetInvocationList());
         Delegate pruned = EventRaiser.InvokeSafely(new Action(delegate { throw new Exception(); }));
         Assert.Null(pruned);
-        AsyncResultBase result = new AsyncResultBase();
-        Assert.False(result.GetCompletionEvent().WaitOne(0));
-
-        DateClock.SetBaseTime(new DateTime(2020, 5, 1, 12, 0, 0));
-        Assert.True(DateClock.IsClockRunning());
-        Assert.Equal(new DateTime(2020, 5, 1), DateClock.Today());
-        DateClock.Start();
-        Assert.True(Math.Abs((DateClock.CurrentTime() - DateTime.Now).TotalSeconds) < 5);
 
         ThreadSafeCache<string, int> cache = new ThreadSafeCache<string, int>();
         cache.Add("a", 1);

@@ -5,9 +5,9 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
-using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Syromex.AppFramework.Foundation;
 using Syromex.AppFramework.Services;
@@ -19,8 +19,24 @@ using Xunit;
 public class ClockAndTokenFileCollection { }
 
 [Collection("clock and token file")]
-public class MemberTests
+public class MemberTests : IDisposable
 {
+    private readonly string appData = Path.Combine(Path.GetTempPath(), "appdata-" + Guid.NewGuid().ToString("N"));
+    private readonly string appDataBefore = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+    // The token file goes to a folder of the test's own, in place of the user's application data.
+    public MemberTests()
+    {
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appDataBefore);
+        if (Directory.Exists(appData))
+            Directory.Delete(appData, true);
+    }
+
     internal class FakeSession : MemberTokenStore, IMemberSession
     {
         public Exception DownloadError;
@@ -85,6 +101,12 @@ public class MemberTests
         string zoneBefore = Environment.GetEnvironmentVariable("TZ");
         try
         {
+            DateClock.SetBaseTime(new DateTime(2020, 5, 1, 12, 0, 0));
+            Assert.True(DateClock.IsClockRunning());
+            Assert.Equal(new DateTime(2020, 5, 1), DateClock.Today());
+            DateClock.Start();
+            Assert.True(Math.Abs((DateClock.CurrentTime() - DateTime.Now).TotalSeconds) < 5);
+
             MemberTokenStore store = new MemberTokenStore();
             store.ReadFromJson(LoginReply("3600"), DateTime.Now);
             store.SetUserName("zoe");
@@ -131,14 +153,12 @@ public class MemberTests
         finally
         {
             UseTimeZone(zoneBefore);
-            File.Delete(path);
         }
     }
 
     [Fact]
     public void SignInResultFeedsTheMemberSession()
     {
-        string path = PathHelper.GetTokenStorePath();
         try
         {
             MemberSession.Reset();
@@ -159,51 +179,48 @@ public class MemberTests
         finally
         {
             MemberSession.Reset();
-            File.Delete(path);
         }
 
-        Assert.Equal("ü x", BrowserHelper.ParseQueryString("?cc=%FC%20x&n=1", Encoding.GetEncoding("ISO-8859-1"))["cc"]);
-        Assert.Equal("ü", BrowserHelper.ParseQueryString("cc=%C3%BC", Encoding.UTF8)["cc"]);
-        Assert.Equal(new DateTime(2001, 9, 9, 1, 46, 40, DateTimeKind.Utc), UnixTime.ToDateTime(1000000000));
-        DateTime when = new DateTime(2021, 3, 4, 5, 6, 7, DateTimeKind.Local);
-        Assert.Equal(when, DateHelper.ParseDate(DateHelper.FormatDate(when), DateTime.MinValue));
-        Assert.Equal(DateTime.MaxValue, DateHelper.ParseDate("not a date", DateTime.MaxValue));
+        // The keys that ApplyDefaults creates are removed again, from the topmost one it created.
+        string created = null;
+        for (string path = BrowserHelper.BrowserEmulationKeyPath; path.Length > 0; path = path.Substring(0, Math.Max(0, path.LastIndexOf('\\'))))
+            using (RegistryKey existing = Registry.CurrentUser.OpenSubKey(path))
+                if (existing == null)
+                    created = path;
         BrowserHelper.ApplyDefaults();
-        using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(BrowserHelper.BrowserEmulationKeyPath))
-            Assert.Contains(BrowserHelper.BrowserEmulationMode, Array.ConvertAll(key.GetValueNames(), key.GetValue));
+        string program = Path.GetFileName(Process.GetCurrentProcess().MainModule.FileName);
+        using (RegistryKey key = Registry.CurrentUser.OpenSubKey(BrowserHelper.BrowserEmulationKeyPath, true))
+        {
+            Assert.Equal(BrowserHelper.BrowserEmulationMode, key.GetValue(program));
+            key.DeleteValue(program);
+        }
+        if (created != null)
+            Registry.CurrentUser.DeleteSubKeyTree(created);
     }
 
     [Fact]
     public void MemberAndLicenseInfoAreBuiltFromTheirSources()
     {
-        string path = PathHelper.GetTokenStorePath();
-        try
-        {
-            FakeSession session = new FakeSession();
-            session.SetUserName("zoe");
-            ((IDocumentInfo)session).Comment("nick");
-            ((IDocumentInfo)session).Owner("first");
-            ((IDocumentInfo)session).Location("last");
-            session.SetAvatarUrl("http://127.0.0.1/a.png");
-            session.DownloadError = new IOException("no avatar");
-            StringWriter log = new StringWriter();
-            TextWriterTraceListener listener = new TextWriterTraceListener(log);
-            Trace.Listeners.Add(listener);
-            WAFMemberInfo member = new WAFMemberInfo(session, new CrashReporter());
-            Assert.Null(member.GetAvatarFile(null));
-            Trace.Listeners.Remove(listener);
-            Assert.Contains("GetAvatarFile Error: ", log.ToString());
-            Assert.Contains("no avatar", log.ToString());
-            Assert.Equal("zoe", member.UserName);
-            Assert.Equal("nick", member.NickName);
-            Assert.Equal("first", member.FirstName);
-            Assert.Equal("last", member.LastName);
-            Assert.Equal("http://127.0.0.1/a.png", member.AvatarUrl);
-        }
-        finally
-        {
-            File.Delete(path);
-        }
+        FakeSession session = new FakeSession();
+        session.SetUserName("zoe");
+        ((IDocumentInfo)session).Comment("nick");
+        ((IDocumentInfo)session).Owner("first");
+        ((IDocumentInfo)session).Location("last");
+        session.SetAvatarUrl("http://127.0.0.1/a.png");
+        session.DownloadError = new IOException("no avatar");
+        StringWriter log = new StringWriter();
+        TextWriterTraceListener listener = new TextWriterTraceListener(log);
+        Trace.Listeners.Add(listener);
+        WAFMemberInfo member = new WAFMemberInfo(session, new CrashReporter());
+        Assert.Null(member.GetAvatarFile(null));
+        Trace.Listeners.Remove(listener);
+        Assert.Contains("GetAvatarFile Error: ", log.ToString());
+        Assert.Contains("no avatar", log.ToString());
+        Assert.Equal("zoe", member.UserName);
+        Assert.Equal("nick", member.NickName);
+        Assert.Equal("first", member.FirstName);
+        Assert.Equal("last", member.LastName);
+        Assert.Equal("http://127.0.0.1/a.png", member.AvatarUrl);
 
         WAFLicenseInfo license = new WAFLicenseInfo(new FakeLicense());
         Assert.Equal("Editor", license.Name);

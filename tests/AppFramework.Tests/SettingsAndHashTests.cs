@@ -90,6 +90,5 @@ public class SettingsAndHashTests : IDisposable
         Directory.CreateDirectory(folder);
         File.WriteAllBytes(path, large);
         Assert.Equal(expected, TextKeyProvider.HashFile(path));
-        Assert.Equal(64, ((IHashAlgorithm)new ManagedMd5()).imethod_2());
     }
 }

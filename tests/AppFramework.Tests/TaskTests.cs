@@ -172,14 +172,14 @@ public class TaskTests
     }
 
     [Theory]
-    [InlineData(TaskList.ExecutionMode.NoFail_NoCancel, "a,fail,cancel,b", TaskCompletedStatus.Success)]
-    [InlineData(TaskList.ExecutionMode.Fail_NoCancel, "a,fail", TaskCompletedStatus.Failed)]
-    [InlineData(TaskList.ExecutionMode.NoFail_Cancel, "a,fail,cancel", TaskCompletedStatus.Cancelled)]
-    [InlineData(TaskList.ExecutionMode.Fail_Cancel, "a,fail", TaskCompletedStatus.Failed)]
-    public void TaskListRunsInOrderByMode(TaskList.ExecutionMode mode, string expected, TaskCompletedStatus status)
+    [InlineData(TaskList.ExecutionMode.NoFail_NoCancel, "a,fail,cancel,b", "a,fail,cancel,b", TaskCompletedStatus.Success)]
+    [InlineData(TaskList.ExecutionMode.Fail_NoCancel, "a,fail,cancel,b", "a,fail", TaskCompletedStatus.Failed)]
+    [InlineData(TaskList.ExecutionMode.NoFail_Cancel, "a,fail,cancel,b", "a,fail,cancel", TaskCompletedStatus.Cancelled)]
+    [InlineData(TaskList.ExecutionMode.Fail_Cancel, "a,cancel,fail,b", "a,cancel", TaskCompletedStatus.Cancelled)]
+    public void TaskListRunsInOrderByMode(TaskList.ExecutionMode mode, string order, string expected, TaskCompletedStatus status)
     {
         List<string> ran = new List<string>();
-        IAsyncTask[] tasks = { Outcome(true, false, ran, "a"), Outcome(false, false, ran, "fail"), Outcome(true, true, ran, "cancel"), Outcome(true, false, ran, "b") };
+        IAsyncTask[] tasks = Array.ConvertAll(order.Split(','), name => (IAsyncTask)Outcome(name != "fail", name == "cancel", ran, name));
         TaskList list = new TaskList(tasks, mode, null, null, null);
         list.Start(true);
         Assert.Equal(expected, string.Join(",", ran));

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -110,6 +111,9 @@ public class UsageStatisticsTests
         });
         Directory.Delete(folder, true);
 
+        StringWriter log = new StringWriter();
+        TextWriterTraceListener listener = new TextWriterTraceListener(log);
+        Trace.Listeners.Add(listener);
         Environment.SetEnvironmentVariable(StatsReporter.StatsUrlVariable, "http://127.0.0.1:" + LoopbackServer.FreePort() + "/stats/?");
         try
         {
@@ -122,7 +126,10 @@ public class UsageStatisticsTests
         }
         finally
         {
+            Trace.Listeners.Remove(listener);
             Environment.SetEnvironmentVariable(StatsReporter.StatsUrlVariable, null);
         }
+        Assert.Contains("upload of event-only failed", log.ToString());
+        Assert.Contains("upload of down failed", log.ToString());
     }
 }
