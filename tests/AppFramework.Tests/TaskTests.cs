@@ -220,8 +220,10 @@ public class TaskTests
         Assert.Equal("content", new BoolResultTask(true, "content", null).Result);
 
         int lateCalls = 0;
-        task.Completed += delegate { Interlocked.Increment(ref lateCalls); };
+        ManualResetEvent lateCalled = new ManualResetEvent(false);
+        task.Completed += delegate { Interlocked.Increment(ref lateCalls); lateCalled.Set(); };
         Assert.Equal(false, task.Result);
+        Assert.True(lateCalled.WaitOne(5000));
         Thread.Sleep(200);
         Assert.Equal(1, lateCalls);
 
