@@ -31,10 +31,10 @@ internal class LockFreeQueue
         node.Item = item;
         while (true)
         {
-            last = (QueueNode)this.tail;
-            QueueNode next = (QueueNode)last.Next;
+            last = (QueueNode)Volatile.Read(ref this.tail);
+            QueueNode next = (QueueNode)Volatile.Read(ref last.Next);
             // The tail moved between reads, so the snapshot is retried.
-            if (last != this.tail)
+            if (last != Volatile.Read(ref this.tail))
             {
                 continue;
             }
@@ -72,10 +72,10 @@ internal class LockFreeQueue
         object result;
         while (true)
         {
-            first = (QueueNode)this.head;
-            last = (QueueNode)this.tail;
-            next = (QueueNode)first.Next;
-            if (first != this.head)
+            first = (QueueNode)Volatile.Read(ref this.head);
+            last = (QueueNode)Volatile.Read(ref this.tail);
+            next = (QueueNode)Volatile.Read(ref first.Next);
+            if (first != Volatile.Read(ref this.head))
             {
                 continue;
             }
