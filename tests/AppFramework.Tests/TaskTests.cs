@@ -151,9 +151,11 @@ public class TaskTests
         CompositeAsyncTask child = WaitUntilCancelled(childStarted);
         child.Start();
         Assert.True(childStarted.WaitOne(5000));
-        CompositeAsyncTask waitingParent = new CompositeAsyncTask(delegate(CompositeAsyncTask self, object state) { return self.WaitForTask(child); }, null);
+        ManualResetEvent parentWorking = new ManualResetEvent(false);
+        CompositeAsyncTask waitingParent = new CompositeAsyncTask(delegate(CompositeAsyncTask self, object state) { parentWorking.Set(); return self.WaitForTask(child); }, null);
         waitingParent.Start();
-        Thread.Sleep(100);
+        Assert.True(parentWorking.WaitOne(5000));
+        Assert.True(SpinWait.SpinUntil(delegate { return ((IAsyncTask)waitingParent).State == AsyncTaskState.Waiting; }, 5000));
         ((IAsyncTask)waitingParent).Cancel();
         Assert.True(child.WaitDone(5000));
         Assert.True(waitingParent.WaitDone(5000));
