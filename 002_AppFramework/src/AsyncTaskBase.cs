@@ -538,8 +538,9 @@ public partial class AsyncTaskBase : AsyncResultBase, IAsyncTask
 	/// </summary>
 	public event AsyncTaskCompletedEventHandler Completed
 	{
-		// Subscribing after completion still adds the handler, and it is also invoked
-		// asynchronously with the completed args so late subscribers are not missed.
+		// A handler subscribed after completion is not added to the list, which a raise still
+		// pending would call; it is invoked asynchronously with the completed args instead, so late
+		// subscribers are not missed.
 		add
 		{
             lock (syncRoot)
@@ -550,7 +551,6 @@ public partial class AsyncTaskBase : AsyncResultBase, IAsyncTask
                 }
                 else
                 {
-                    asyncTaskCompletedEventHandler += value;
                     //如果已经完成了
                     if (value != null)
                         value.BeginInvoke(this, GetCompletedArgs(), null, null);
@@ -560,8 +560,10 @@ public partial class AsyncTaskBase : AsyncResultBase, IAsyncTask
 		}
 		remove
 		{
-			// Removal is not done under syncRoot, unlike add.
-			asyncTaskCompletedEventHandler -= value;
+			lock (syncRoot)
+			{
+				asyncTaskCompletedEventHandler -= value;
+			}
 		}
 	}
 

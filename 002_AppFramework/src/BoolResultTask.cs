@@ -49,14 +49,12 @@ public partial class BoolResultTask : CompositeAsyncTask,IAsyncTask
 
     /// <summary>
     /// A handler added before completion is raised fires by raising it. One added after completion
-    /// has been called by the Completed add accessor already, so it is taken off the list again.
+    /// is called by the Completed add accessor instead.
     /// </summary>
     protected override void OnCompletedHandlerAdded(AsyncTaskCompletedEventHandler handler)
     {
         base.OnCompletedHandlerAdded(handler);
-        if (isCompleted)
-            asyncTaskCompletedEventHandler -= handler;
-        else
+        if (!isCompleted)
             OnCompleted();
     }
 
@@ -64,8 +62,10 @@ public partial class BoolResultTask : CompositeAsyncTask,IAsyncTask
     {
         get
         {
-            // Completion is raised again on every read of Result.
-            OnCompleted();
+            // A read before completion raises it; a read after it, as from a completion handler,
+            // does not raise it again.
+            if (!isCompleted)
+                OnCompleted();
             return this.customData;
         }
     }

@@ -165,7 +165,8 @@ public class ComStreamAdapter : IDisposable, IStream
 			long bytesRead = stream.Read(buffer, 0, count);
 			if (!IntPtr.Zero.Equals(pcbRead))
 			{
-				Marshal.WriteInt64(pcbRead, bytesRead);
+				// The COM read count is a 32-bit ULONG.
+				Marshal.WriteInt32(pcbRead, (int)bytesRead);
 			}
 		}
 		finally
@@ -252,7 +253,7 @@ public class ComStreamAdapter : IDisposable, IStream
 			stream.Write(buffer, 0, count);
 			if (!IntPtr.Zero.Equals(pcbWritten))
 			{
-				Marshal.WriteInt64(pcbWritten, count);
+				Marshal.WriteInt32(pcbWritten, count);
 			}
 		}
 		finally

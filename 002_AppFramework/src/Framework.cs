@@ -913,8 +913,8 @@ public static class XmlFileSerializer
                 case ResultCode.Inactive:
                     try
                     {
-                        writer.Write(EncryptedMarker);
-                        writer.Write(TextCipher.Encrypt(xml, Key, encoding));
+                        // Encrypted before anything is written, so a failure leaves plain XML only.
+                        writer.Write(EncryptedMarker + TextCipher.Encrypt(xml, Key, encoding));
                     }
                     catch (InvalidOperationException)
                     {

@@ -52,8 +52,8 @@ public partial class HttpJsonRequestTask : HttpTaskBase {
 		if (this.jobject_0 != null)
 		{
 			// An "error" object takes priority over "status"; its code and msg become the task's
-			// error.
-			JObject jobject = (JObject)this.jobject_0["error"];
+			// error. A null or plain value there is no error object.
+			JObject jobject = this.jobject_0["error"] as JObject;
 			if (jobject != null)
 			{
 				this.SetErrorCode(Convert.ToInt32(jobject["code"]));

@@ -122,9 +122,9 @@ public static class ImageHelper
                     // The smaller ratio keeps the whole image visible: 400x200 into 100x100 gives
                     // scale 0.25 and a 100x50 result.
                     double scale = Math.Min((double)size.Width / (double)imageSize.Width, (double)size.Height / (double)imageSize.Height);
-                    // Truncating casts can give a zero width or height for very thin images, which
-                    // the Bitmap constructor rejects.
-                    size = new Size((int)((double)imageSize.Width * scale), (int)((double)imageSize.Height * scale));
+                    // A very thin image keeps at least one pixel in each dimension, since the
+                    // Bitmap constructor rejects zero.
+                    size = new Size(Math.Max(1, (int)((double)imageSize.Width * scale)), Math.Max(1, (int)((double)imageSize.Height * scale)));
                     return size;
                 }
             case ImageResizeMode.Crop:

@@ -62,6 +62,8 @@ public partial class ProcessTask : CompositeAsyncTask
                 OnCancelRequested();
             CloseProcess(true);
         }
+        else if (disposing)
+            CloseProcess(false);
         base.DisposeManagedResources(disposing);
     }
 

@@ -10,8 +10,12 @@ public static class RegistryCleanup
 	[MarkerAttribute]
 	public static void DeleteSubKeyTreeSafe(RegistryKey parentKey, string subKeyName, bool force)
 	{
-		if (!string.IsNullOrEmpty(subKeyName) && (force || parentKey.OpenSubKey(subKeyName) != null))
+		RegistryKey existing = null;
+		if (!string.IsNullOrEmpty(subKeyName) && (force || (existing = parentKey.OpenSubKey(subKeyName)) != null))
 		{
+			// The key opened for the check is closed before its tree is deleted.
+			if (existing != null)
+				existing.Close();
 			try
 			{
 				parentKey.DeleteSubKeyTree(subKeyName);

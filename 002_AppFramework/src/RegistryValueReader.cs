@@ -40,7 +40,8 @@ public partial class RegistryValueReader : IRegistryKey
 
 	/// <summary>
 	/// A string value such as "42" is parsed with the invariant culture; values with no integer
-	/// conversion, e.g. binary data, fall back to defaultValue.
+	/// conversion, e.g. binary data, text that is no number or a number beyond int, fall back to
+	/// defaultValue.
 	/// </summary>
 	int IRegistryKey.imethod_4(string name, int defaultValue)
 	{
@@ -49,6 +50,14 @@ public partial class RegistryValueReader : IRegistryKey
 			return Convert.ToInt32(this.key.GetValue(name, defaultValue), CultureInfo.InvariantCulture);
 		}
 		catch (InvalidCastException)
+		{
+			return defaultValue;
+		}
+		catch (FormatException)
+		{
+			return defaultValue;
+		}
+		catch (OverflowException)
 		{
 			return defaultValue;
 		}

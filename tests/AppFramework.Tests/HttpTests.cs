@@ -65,6 +65,7 @@ public class HttpTests
             Assert.Equal(TaskCompletedStatus.Timeout, ((IAsyncTask)Run(server, "{\"status\":\"timeout\"}")).CompletedStatus);
             Assert.Equal(TaskCompletedStatus.Failed, ((IAsyncTask)Run(server, "{\"status\":\"error\"}")).CompletedStatus);
             Assert.True(((IAsyncTask)Run(server, "{\"status\":\"later\"}")).IsSuccessCompleted);
+            Assert.True(((IAsyncTask)Run(server, "{\"status\":\"ok\",\"error\":null}")).IsSuccessCompleted);
 
             IAsyncTask error = Run(server, "{\"status\":\"ok\",\"error\":{\"code\":42,\"msg\":\"no such user\"}}");
             Assert.Equal(TaskCompletedStatus.Failed, error.CompletedStatus);

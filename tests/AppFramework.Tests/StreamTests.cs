@@ -71,12 +71,15 @@ public class StreamTests : IDisposable
         IntPtr count = Marshal.AllocCoTaskMem(8);
         try
         {
+            Marshal.WriteInt64(count, -1);
             stream.Write(new byte[] { 1, 2, 3, 4, 5 }, 5, count);
-            Assert.Equal(5, Marshal.ReadInt64(count));
+            Assert.Equal(5, Marshal.ReadInt32(count));
+            Assert.Equal(-1, Marshal.ReadInt32(count, 4));
             Assert.Equal(1, ComStreamAdapter.SeekPosition(stream, 1, SeekOrigin.Begin));
             byte[] buffer = new byte[10];
             stream.Read(buffer, 10, count);
-            Assert.Equal(4, Marshal.ReadInt64(count));
+            Assert.Equal(4, Marshal.ReadInt32(count));
+            Assert.Equal(-1, Marshal.ReadInt32(count, 4));
             Assert.Equal(new byte[] { 2, 3, 4, 5 }, new ArraySegment<byte>(buffer, 0, 4));
 
             System.Runtime.InteropServices.ComTypes.STATSTG stat;

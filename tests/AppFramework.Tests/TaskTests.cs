@@ -220,6 +220,9 @@ public class TaskTests
         Assert.Equal(TaskCompletedStatus.Failed, completed.Status);
         Assert.Equal(false, task.Result);
         Assert.Equal("content", new BoolResultTask(true, "content", null).Result);
+        object readInHandler = null;
+        Assert.True(new BoolResultTask(true, "name", delegate(object sender, AsyncTaskCompletedEventArgs e) { readInHandler = ((BoolResultTask)sender).Result; }, null).WaitDone(1000));
+        Assert.Equal(true, readInHandler);
 
         int lateCalls = 0;
         ManualResetEvent lateCalled = new ManualResetEvent(false);
