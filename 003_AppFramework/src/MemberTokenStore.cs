@@ -107,8 +107,8 @@ internal class MemberTokenStore : TokenStoreBase, IDocumentInfo {
 
         this.forumLogoutUrl = response.Value<string>("forum_logout_url");
 
-        // SetSignedOut takes a signed-in flag, so a non-empty member id counts as signed in.
-        this.SetSignedOut(!string.IsNullOrEmpty(this.memberId));
+        // A reply without a member id leaves the store signed out.
+        this.SetSignedOut(string.IsNullOrEmpty(this.memberId));
 
         this.isThirdPartyLogin = response.Value<int>("is_tuser") == 1;
     }

@@ -117,11 +117,8 @@ internal class TokenStoreBase {
         return !this.signedOut && !string.IsNullOrEmpty(this.memberId) && this.accessToken.IsValid();
     }
 
-    /// <summary>
-    /// The parameter means signed in, so the flag is stored inverted.
-    /// </summary>
-    public void SetSignedOut(bool signedIn) {
-        this.signedOut = !signedIn;
+    public void SetSignedOut(bool signedOut) {
+        this.signedOut = signedOut;
     }
 
     public TokenValue GetAccessToken() {

@@ -166,8 +166,8 @@ public static class WindowHelper
 	}
 
 	/// <summary>
-	/// Starts the job and returns without waiting, so on the local server the caller gets
-	/// default(T) and not the resolver's result.
+	/// On the local server the resolver runs on a job that this thread waits for without pumping
+	/// messages; the caller gets its result, or default(T) if it throws.
 	/// </summary>
 	public static T InvokeBlocking<T>(HandleResolver<T> resolver, nint windowHandle, object argument = null)
 	{
@@ -184,6 +184,7 @@ public static class WindowHelper
 			TaskWorkDelegate callback = new TaskWorkDelegate(runner.Run);
 			CompositeAsyncTask job = new CompositeAsyncTask(callback, null);
 			job.Start();
+			job.WaitDone();
 			return runner.Result;
 		}
 		return state.Resolver.Invoke(state.WindowHandle, state.Argument);

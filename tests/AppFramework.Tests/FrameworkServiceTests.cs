@@ -176,6 +176,7 @@ public class FrameworkServiceTests
             Assert.True(coClass.IsImport);
         }
         Assert.Equal(new Guid("BFEAAC7D-3760-4535-8FFF-73EF15309817"), typeof(IPreferenceStore).GUID);
+        Assert.Equal(9, Marshal.GetComSlotForMethodInfo(typeof(IEntryReader).GetMethod("ReadChunk")));
         Assert.Equal(IntPtr.Size == 8 ? 40 : 20, Marshal.SizeOf(typeof(SecurityDescriptor)));
     }
 }

@@ -118,6 +118,9 @@ public class MemberTests : IDisposable
 
             MemberTokenStore loaded = new MemberTokenStore();
             Assert.True(loaded.IsTokenValid());
+            loaded.SetSignedOut(true);
+            Assert.False(loaded.IsTokenValid());
+            loaded.SetSignedOut(false);
             IDocumentInfo view = loaded;
             Assert.Equal("m-1", view.Path());
             Assert.Equal("zoe", view.GetUserName());

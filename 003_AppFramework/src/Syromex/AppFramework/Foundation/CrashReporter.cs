@@ -90,7 +90,7 @@ public class CrashReporter
 	}
 
 	[DllImport("msvcrt.dll", EntryPoint = "_exit", ExactSpelling = true, SetLastError = true)]
-	private static extern uint _exit();
+	private static extern uint _exit(int status);
 
 	/// <summary>
 	/// Lock-free add and remove: retries Combine/Remove until no other thread has swapped the
@@ -366,7 +366,7 @@ public class CrashReporter
 		}
 		catch
 		{
-			_exit();
+			_exit(1);
 		}
 	}
 
